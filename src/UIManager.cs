@@ -1047,7 +1047,7 @@ public class UIManager : MonoBehaviour
             Texture2D tex = ScreenshotSharer.Instance.CapturedScreenshot;
             shareUIController.ImgTex = tex;
 
-            shareUI.SetActive(false);
+            shareUI.SetActive(true);
         }
     }
 
