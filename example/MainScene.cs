@@ -113,6 +113,7 @@ public static class MainScene
         // Shown by the scripts when needed: hidden in the scene.
         foreach (var hidden in new[] { "rewardUI", "teachUI", "leftText", "rightText", "leftSmallText", "rightSmallText" })
             ((GameObject)typeof(UIManager).GetField(hidden).GetValue(ui)).SetActive(false);
+        ui.HPImg.color = new Color(0.8f, 0.1f, 0.1f, 1f);
         Ui("left", ui.teachUI, typeof(Image));
         Ui("right", ui.teachUI, typeof(Image));
         ui.dailyRewardBtn.AddComponent<Animator>();

@@ -171,7 +171,7 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public static Camera main => Engine.objects.Find(go => go.tag == "MainCamera" && go.activeInHierarchy)?.GetComponent<Camera>();
+        public static Camera main => GameObject.FindWithTag("MainCamera")?.GetComponent<Camera>();
     }
 
     public class Animator : Behaviour
