@@ -61,7 +61,10 @@ public static class Host
         object[] values = method.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
         Input.Press(new Vector2(Screen.width / 2f, Screen.height / 2f), true);
         Engine.Frame(FrameTime);
-        method.Invoke(Object.FindObjectOfType(type), values);
+        Object component = Object.FindObjectOfType(type);
+        if (component == null)
+            throw new ArgumentException("no active " + parts[0] + " in the scene");
+        method.Invoke(component, values);
     }
 
     /// <summary>Places a board object on a cell: value is an enemy's health (then its kind), a
