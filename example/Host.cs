@@ -14,13 +14,11 @@ using Object = UnityEngine.Object;
 /// </summary>
 public static class Host
 {
-    public const float FrameTime = 1f / 60f;
-
     public static void Launch()
     {
         Engine.AddScene(MainScene.Name, MainScene.Build);
         SceneManager.LoadScene(MainScene.Name);
-        Engine.Frame(FrameTime);
+        Engine.Frame(Engine.FrameTime);
     }
 
     /// <summary>Runs one command; returns what it prints (only show prints), else null.</summary>
@@ -33,7 +31,7 @@ public static class Host
                 return null;
             case "tap":
                 Input.Press(new Vector2(w[1] == "left" ? Screen.width / 4f : Screen.width * 3 / 4f, Screen.height / 2f), false);
-                Engine.Frame(FrameTime);
+                Engine.Frame(Engine.FrameTime);
                 return null;
             case "click":
                 Click(w[1], w.Skip(2).ToArray());
@@ -60,7 +58,7 @@ public static class Host
         MethodInfo method = type.GetMethod(parts[1], BindingFlags.Public | BindingFlags.Instance);
         object[] values = method.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
         Input.Press(new Vector2(Screen.width / 2f, Screen.height / 2f), true);
-        Engine.Frame(FrameTime);
+        Engine.Frame(Engine.FrameTime);
         Object component = Object.FindObjectOfType(type);
         if (component == null)
             throw new ArgumentException("no active " + parts[0] + " in the scene");

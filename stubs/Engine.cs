@@ -28,11 +28,13 @@ namespace UnityEngine
         /// <summary>Registers how a scene is built, as the scene file would hold it.</summary>
         public static void AddScene(string name, Action build) => scenes[name] = build;
 
+        public const float FrameTime = 1f / 60f;
+
         /// <summary>Runs frames for the given seconds at 60 frames a second.</summary>
         public static void Run(float seconds)
         {
-            for (int i = (int)Math.Round(seconds * 60); i > 0; i--)
-                Frame(1f / 60f);
+            for (int i = (int)Math.Round(seconds / FrameTime); i > 0; i--)
+                Frame(FrameTime);
         }
 
         public static void Frame(float deltaTime)
@@ -56,7 +58,7 @@ namespace UnityEngine
                 if (Time.time >= i.at && invokes.Remove(i) && i.owner)
                     i.owner.Message(i.method);
             Resume(r => r.wait is WaitForEndOfFrame);
-            foreach (var go in doomed)
+            foreach (var go in doomed.ToArray())
                 if (!go.destroyed)
                     Kill(go);
             doomed.Clear();

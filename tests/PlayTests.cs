@@ -165,7 +165,7 @@ public class PlayTests : GameTest
         Player.CurrentHP = 50f;
         Color bar = UI.HPImg.color;
         Run("put Enemy 2 1 1 Archer", "tap right");
-        var colors = Enumerable.Range(0, 80).Select(i => { Engine.Frame(Host.FrameTime); return UI.HPImg.color; }).ToList();
+        var colors = Enumerable.Range(0, 80).Select(i => { Engine.Frame(Engine.FrameTime); return UI.HPImg.color; }).ToList();
         Assert.Contains(Color.Lerp(bar, Color.white, 0.5f), colors);
         Assert.Equal(bar, colors.Last());
         Assert.Equal(1, ScoreManager.Instance.Streak);
