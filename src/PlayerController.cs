@@ -452,10 +452,12 @@ public class PlayerController : MonoBehaviour
 
             while (Time.time < (timeStamp + timeJump))
             {
-                // A push-back or game over ends this loop mid-air, leaving the queue and isCross
-                // as they are.
+                // A push-back or game over ends this loop mid-air, leaving the queue as it is; the
+                // hop no longer counts as in the air or crossing.
                 if (IsPushBack || GameManager.Instance.GameState == GameState.GameOver)
                 {
+                    isCross = false;
+                    IsJump = false;
                     yield break;
                 }
 

@@ -179,8 +179,13 @@ public class PlayTests : GameTest
         Assert.Equal(1, Object.FindObjectOfType<EnemyController>().HealthPoint);
         Assert.Equal(new[] { 2, 1 }, Player.LocalPos);
         Assert.Equal(new Vector3(3f, 0f, 3f).ToString(), Player.transform.position.ToString());
+        // The bounce ended a hop across the edge mid-air: the back skill and the next hops still run, uncrossed.
+        Player.CurrentMP = 25f;
+        Run("click UIManager.DoSkillLeft", "wait 0.5", "tap left", "wait 0.25");
+        Assert.Equal(new[] { 2, 0 }, Player.LocalPos);
+        Assert.InRange(Player.transform.position.x, 0f, 3f);
         Player.CurrentHP = 95f;
-        Run("tap right", "wait 0.4");
+        Run("wait 0.15", "tap left", "wait 0.4");
         Assert.Equal(10 + 11, ScoreManager.Instance.Exp);
         Assert.Equal(100f, Player.CurrentHP, 0);
     }
