@@ -583,7 +583,7 @@ public class PlayerController : MonoBehaviour
         else
         {
             t_jump.localX = JumpList[0].localX;
-            if (LocalPos[1] > limitPosY)
+            if (JumpList[0].localY > limitPosY)
             {
                 t_jump.localY = JumpList[0].localY - 1;
             }
