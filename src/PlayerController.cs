@@ -647,8 +647,6 @@ public class PlayerController : MonoBehaviour
 
             if (!IsPushBack)
             {
-                // StepReset is raised here and again below, so each completed back hop counts
-                // twice.
                 StepReset++;
                 if (StepReset > GameManager.Instance.maxStepReset)
                 {
@@ -663,13 +661,6 @@ public class PlayerController : MonoBehaviour
 
             transform.rotation = Quaternion.Euler(0f, 0f, 0f);
             IsBack = false;
-
-            StepReset++;
-            if (StepReset > GameManager.Instance.maxStepReset)
-            {
-                ScoreManager.Instance.Streak = 0;
-                BonusXP = 0;
-            }
         }
     }
 
