@@ -192,7 +192,7 @@ public class PlayerController : MonoBehaviour
         while (bodyPlayer != null)
             yield return null;
 
-        bodyPlayer = Instantiate(CharacterManager.Instance.characters[CharacterManager.Instance.CurrentCharacterIndex]) as GameObject;
+        bodyPlayer = Instantiate(CharacterManager.Instance.characters[CharacterManager.Instance.CurrentCharacterIndex]);
         if (bodyPlayer != null)
         {
             bodyPlayer.transform.parent = transform;
@@ -277,8 +277,6 @@ public class PlayerController : MonoBehaviour
             JumpBackList.Count == 0 && !IsImmortal && isPlay)
         {
             Touch touch = Input.GetTouch(0);
-
-            int fingerID = touch.fingerId;
             if (touch.phase == TouchPhase.Began && !UICast.IsGlobalTouch)
             {
                 if (!IsPushBack)
@@ -467,7 +465,7 @@ public class PlayerController : MonoBehaviour
                     // After the midpoint the model shifts 9 units, three lanes, against the hop
                     // direction, so it reappears on the far side. Example: lane 2 going right
                     // lands at lane 0, world x -3.
-                    currentPos.x -= 9 * (int)(t_jump.dir * 1f);
+                    currentPos.x -= 9 * t_jump.dir;
                 }
                 transform.Rotate(transform.right, Time.deltaTime * rotateSpeed, Space.World);
                 transform.position = currentPos;
@@ -479,7 +477,7 @@ public class PlayerController : MonoBehaviour
             {
                 transform.position = new Vector3(-3f + t_jump.localX * 3, endPos.y, endPos.z);
                 transform.rotation = Quaternion.Euler(0, 0, 0);
-                transform.Rotate(transform.up, (int)(45 * t_jump.dir * 1f), Space.World);
+                transform.Rotate(transform.up, 45 * t_jump.dir, Space.World);
                 LocalPos[0] = t_jump.localX;
                 LocalPos[1] = t_jump.localY;
                 if (JumpList.Count > 0)
@@ -672,9 +670,8 @@ public class PlayerController : MonoBehaviour
     {
         IsPull = true;
         float t = seconds;
-        float speedDown = 1f;
         float distanceDown = 0.7f;
-        speedDown = distanceDown / seconds;
+        float speedDown = distanceDown / seconds;
         while (IsPull)
         {
             t -= Time.deltaTime;
@@ -823,7 +820,7 @@ public class PlayerController : MonoBehaviour
         {
             isDie = true;
             TrailRender.time = 0f;
-            var effect = ObjectPool.Instance.GetObjectForType("DeadEffect") as GameObject;
+            var effect = ObjectPool.Instance.GetObjectForType("DeadEffect");
             effect.transform.position = new Vector3(transform.position.x, 0, transform.position.z);
             StartCoroutine(HideBody());
             if (ScoreManager.Instance.HighDistance > BestDistance)
@@ -882,7 +879,7 @@ public class PlayerController : MonoBehaviour
 
                     CoinManager.Instance.AddCoins(MultiCoin);
 
-                    var vfx_coin = ObjectPool.Instance.GetObjectForType("CoinEffect") as GameObject;
+                    var vfx_coin = ObjectPool.Instance.GetObjectForType("CoinEffect");
                     vfx_coin.transform.position = new Vector3(other.transform.position.x,
                                                                 other.transform.position.y + posYCoinEfx,
                                                                 other.transform.position.z);
@@ -899,7 +896,7 @@ public class PlayerController : MonoBehaviour
                         }
                         else
                         {
-                            var vfx_shield = ObjectPool.Instance.GetObjectForType("ShieldActiveEfx") as GameObject;
+                            var vfx_shield = ObjectPool.Instance.GetObjectForType("ShieldActiveEfx");
                             vfx_shield.transform.position = new Vector3(transform.position.x,
                                                                         transform.position.y + posYShieldActiveEfx,
                                                                         transform.position.z);
@@ -967,7 +964,7 @@ public class PlayerController : MonoBehaviour
             ScoreManager.Instance.AddExp(exp);
             CurrentHP = CurrentHP + enemyController.HPRegen + HPBonus;
 
-            var effect = ObjectPool.Instance.GetObjectForType("BloodEffect") as GameObject;
+            var effect = ObjectPool.Instance.GetObjectForType("BloodEffect");
             effect.transform.position = new Vector3(other.transform.position.x,
                                                     other.transform.position.y + 1,
                                                     other.transform.position.z);
@@ -1022,7 +1019,7 @@ public class PlayerController : MonoBehaviour
             }
             else
             {
-                var effect = ObjectPool.Instance.GetObjectForType("ShieldActiveEfx") as GameObject;
+                var effect = ObjectPool.Instance.GetObjectForType("ShieldActiveEfx");
                 effect.transform.position = new Vector3(transform.position.x,
                                             transform.position.y + posYShieldActiveEfx,
                                             transform.position.z);
