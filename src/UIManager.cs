@@ -244,13 +244,13 @@ public class UIManager : MonoBehaviour
         levelText.text = "等级 " + minLevel.ToString();
 
         int maxExp = minLevel * GameManager.Instance.experienceUp;
-        float currentExp = (float)startExp;
+        float currentExp = startExp;
         currentXPText.text = startExp + " / " + maxExp;
 
         // Lerp from 0 at 0.7 is just 0.7 × cap. A full bar always takes about 1/0.7 ≈ 1.43 s
         // whatever the level. For example, with experienceUp 100 at level 2 the cap is 200 and the
         // speed is 140 per second.
-        float speedRun = Mathf.Lerp(0.0f, (float)maxExp, 0.7f);
+        float speedRun = Mathf.Lerp(0.0f, maxExp, 0.7f);
 
         // Each level below maxLevel fills to its cap and then rolls over to 0 at the next level.
         // The final level fills only to endExp. The minLevel++ in the else branch is what ends the
@@ -263,7 +263,7 @@ public class UIManager : MonoBehaviour
                 while (currentExp < maxExp)
                 {
                     currentExp += Time.deltaTime*speedRun;
-                    Vector3 scale = new Vector3(1,1,1);
+                    Vector3 scale = Vector3.one;
                     scale.x = currentExp / (minLevel * GameManager.Instance.experienceUp);
                     expBar.transform.localScale = scale;
 
@@ -276,16 +276,16 @@ public class UIManager : MonoBehaviour
                 maxExp = minLevel * GameManager.Instance.experienceUp;
 
                 levelText.text = "等级 " + minLevel.ToString();
-                speedRun = Mathf.Lerp(0.0f, (float)maxExp, 0.7f);
+                speedRun = Mathf.Lerp(0.0f, maxExp, 0.7f);
             }
             else
             {
-                speedRun = Mathf.Lerp(0.0f, (float)(maxLevel * GameManager.Instance.experienceUp), 0.7f);
+                speedRun = Mathf.Lerp(0.0f, maxLevel * GameManager.Instance.experienceUp, 0.7f);
 
-                while(currentExp <  (float)endExp)
+                while(currentExp <  endExp)
                 {
                     currentExp += Time.deltaTime*speedRun;
-                    Vector3 scale = new Vector3(1,1,1);
+                    Vector3 scale = Vector3.one;
                     scale.x = currentExp / (maxLevel * GameManager.Instance.experienceUp);
                     expBar.transform.localScale = scale;
 
@@ -305,9 +305,9 @@ public class UIManager : MonoBehaviour
         // Snaps the text and the bar to the exact values, because the per-frame steps above
         // overshoot endExp.
         currentXPText.text = endExp + " / " + (maxLevel * GameManager.Instance.experienceUp);
-        Vector3 scale1 = new Vector3(1, 1, 1);
-        scale1.x = (float)endExp / (maxLevel * GameManager.Instance.experienceUp);
-        expBar.transform.localScale = scale1;
+        Vector3 finalScale = Vector3.one;
+        finalScale.x = (float)endExp / (maxLevel * GameManager.Instance.experienceUp);
+        expBar.transform.localScale = finalScale;
     }
 
     private void DoPlusEffect(float hpPlayer, int maxHP)
@@ -414,11 +414,9 @@ public class UIManager : MonoBehaviour
     void initTeach() {
         Transform leftImg = teachUI.transform.Find("left");
         _leftImage = leftImg.GetComponent<Image>();
-        RectTransform lrect = leftImg.GetComponent<RectTransform>();
         _leftImage.color = new Color(255, 255, 255, 0.5f);
         Transform rightImg = teachUI.transform.Find("right");
         _rightImage = rightImg.GetComponent<Image>();
-        RectTransform rrect = rightImg.GetComponent<RectTransform>();
         _rightImage.color = new Color(255, 255, 255, 0);
 
         teachIntStep = 1;
