@@ -354,8 +354,8 @@ public class UIManager : MonoBehaviour
     #endregion
 
 
-    private float tmpAlpha = 0.1f;
-    private bool flag = true;
+    private float arrowAlpha = 0.1f;
+    private bool isArrowAlphaRising = true;
     public  Image _leftsmall;
     public  Image _rightsmall;
     public  static bool isTeaching = true;
@@ -428,20 +428,20 @@ public class UIManager : MonoBehaviour
         {
             // The alpha ping-pongs between about 0.1 and 0.5 in 0.01 steps per frame. Its speed
             // therefore follows the frame rate: at 60 fps one sweep takes about 0.67 s.
-            if (flag)
+            if (isArrowAlphaRising)
             {
-                tmpAlpha = tmpAlpha + 0.01f;
-                if (tmpAlpha >= 0.5f)
+                arrowAlpha = arrowAlpha + 0.01f;
+                if (arrowAlpha >= 0.5f)
                 {
-                    flag = false;
+                    isArrowAlphaRising = false;
                 }
             }
             else
             {
-                tmpAlpha -= 0.01f;
-                if (tmpAlpha <= 0.1f)
+                arrowAlpha -= 0.01f;
+                if (arrowAlpha <= 0.1f)
                 {
-                    flag = true;
+                    isArrowAlphaRising = true;
                 }
             }
             // Steps 1 to 4 pulse the left arrow and steps 5 to 8 pulse the right one. Steps 9 and
@@ -453,7 +453,7 @@ public class UIManager : MonoBehaviour
                     leftText.SetActive(true);
                     if (_leftImage != null)
                     {
-                        _leftImage.color = new Color(255, 255, 255, tmpAlpha);
+                        _leftImage.color = new Color(255, 255, 255, arrowAlpha);
                     }
 
                     break;
@@ -466,7 +466,7 @@ public class UIManager : MonoBehaviour
                     }
                     if (_rightImage != null)
                     {
-                        _rightImage.color = new Color(255, 255, 255, tmpAlpha);
+                        _rightImage.color = new Color(255, 255, 255, arrowAlpha);
                     }
 
                     break;
@@ -477,7 +477,7 @@ public class UIManager : MonoBehaviour
                     }
                     if (_leftImage != null )
                     {
-                        _leftImage.color = new Color(255, 255, 255, tmpAlpha);
+                        _leftImage.color = new Color(255, 255, 255, arrowAlpha);
                     }
 
                     break;
@@ -488,7 +488,7 @@ public class UIManager : MonoBehaviour
                     }
                     if (_rightImage != null )
                     {
-                        _rightImage.color = new Color(255, 255, 255, tmpAlpha);
+                        _rightImage.color = new Color(255, 255, 255, arrowAlpha);
                     }
                     break;
                 case 3:
@@ -498,7 +498,7 @@ public class UIManager : MonoBehaviour
                     }
                     if (_leftImage != null)
                     {
-                        _leftImage.color = new Color(255, 255, 255, tmpAlpha);
+                        _leftImage.color = new Color(255, 255, 255, arrowAlpha);
                     }
 
                     break;
@@ -509,7 +509,7 @@ public class UIManager : MonoBehaviour
                     }
                     if (_rightImage != null)
                     {
-                        _rightImage.color = new Color(255, 255, 255, tmpAlpha);
+                        _rightImage.color = new Color(255, 255, 255, arrowAlpha);
                     }
 
                     break;
@@ -520,7 +520,7 @@ public class UIManager : MonoBehaviour
                     }
                     if (_leftImage != null)
                     {
-                        _leftImage.color = new Color(255, 255, 255, tmpAlpha);
+                        _leftImage.color = new Color(255, 255, 255, arrowAlpha);
                     }
 
                     break;
@@ -531,7 +531,7 @@ public class UIManager : MonoBehaviour
                     }
                     if (_rightImage != null)
                     {
-                        _rightImage.color = new Color(255, 255, 255, tmpAlpha);
+                        _rightImage.color = new Color(255, 255, 255, arrowAlpha);
                     }
 
                     break;
@@ -543,7 +543,7 @@ public class UIManager : MonoBehaviour
                     _rightImage.color = new Color(255, 255, 255, 0);
                     if (_leftsmall != null)
                     {
-                        _leftsmall.color = new Color(255, 255, 255, tmpAlpha);
+                        _leftsmall.color = new Color(255, 255, 255, arrowAlpha);
                     }
                     break;
                 case 10:
@@ -552,7 +552,7 @@ public class UIManager : MonoBehaviour
                     _leftsmall.color = new Color(41f / 255f, 41f / 255f, 41f / 255f, 1f);
                     if (_rightsmall != null)
                     {
-                        _rightsmall.color = new Color(255, 255, 255, tmpAlpha);
+                        _rightsmall.color = new Color(255, 255, 255, arrowAlpha);
                     }
                     break;
                 default:
